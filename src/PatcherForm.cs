@@ -11,6 +11,7 @@ using System.Data;
 using System.Text;
 using System.Security.Cryptography;
 using System.Security;
+using Crc32 = Force.Crc32.Crc32Algorithm;
 
 using PBPatcher.Properties;
 
