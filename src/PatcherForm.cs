@@ -98,6 +98,7 @@ namespace PBPatcher
 					string[] parts = s.Split('=');
 					string key = parts[0];
 					if (string.Compare(key,"website",true)==0) {
+						website = parts[1];
 					}
 				}
 				Console.WriteLine(s);                                                                         
