@@ -69,7 +69,7 @@ namespace PBPatcher
 		private int v;
 		
 		
-		private string BaseDir = System.IO.Directory.GetCurrentDirectory() + "\\";
+		private string BaseDir = System.IO.Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
 
 		// INFO FOR FILES THAT WE NEED TO DOWNLOAD AND SAVE
 		private class File_Info
@@ -112,7 +112,7 @@ namespace PBPatcher
 			// BACKGROUND
 			// ========
 
-			string[] currentfolders = BaseDir.Split('\\');
+			string[] currentfolders = BaseDir.Split(Path.DirectorySeparatorChar);
 			if (string.Compare(currentfolders[currentfolders.Length-1],"Desktop",true) == 0 || 
 				string.Compare(currentfolders[currentfolders.Length-2],"Desktop",true) == 0) {
 				System.Windows.Forms.MessageBox.Show("PBPatcher cannot be run from the Desktop\n\n" + 
