@@ -113,8 +113,8 @@ namespace PBPatcher
 			// ========
 
 			string[] currentfolders = BaseDir.Split(Path.DirectorySeparatorChar);
-			if (string.Compare(currentfolders[currentfolders.Length-1],"Desktop",true) == 0 || 
-				string.Compare(currentfolders[currentfolders.Length-2],"Desktop",true) == 0) {
+			if (string.Compare(currentfolders[currentfolders.Length-2],"Desktop",true) == 0 || 
+				string.Compare(currentfolders[currentfolders.Length-3],"Desktop",true) == 0) {
 				System.Windows.Forms.MessageBox.Show("PBPatcher cannot be run from the Desktop\n\n" + 
 					"Create a new folder where you want PointBlank to exist, copy PBPatcher.exe into that folder, " +
 					"and run it again", "Warning", MessageBoxButtons.OK);
