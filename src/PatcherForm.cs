@@ -146,7 +146,10 @@ namespace PBPatcher
 
 		public bool isPBRunning() {
 			try {
-				File.OpenWrite("PointBlank.exe").Close();
+				File.Open("PointBlank.exe", FileMode.Open, FileAccess.Write).Close();
+				return false;
+			}
+			catch (FileNotFoundException) {
 				return false;
 			}
 			catch {
@@ -259,6 +262,7 @@ namespace PBPatcher
 					strm = Client.OpenRead(website + "version_patcher.txt");
 						sr = new StreamReader(strm);
 						s = sr.ReadLine();
+						strm.Close();
 						if (s != null) {
 							string[] strArray = s.Split('.');
 							int Patcher_Major = Convert.ToInt32(strArray[0]);
@@ -273,13 +277,13 @@ namespace PBPatcher
 								filelist.Add(fi);
 								AddListBoxEntry(fi.DiskName,false,2);
 							}
-							strm.Close();
 							Console.WriteLine(s);
 						}
 					}
 					catch {
 						System.Windows.Forms.MessageBox.Show("Connection to Website Failed\n\nCheck your internet connection","Connection Error",MessageBoxButtons.OK);
 						m_ClockState = CLOCKSTATE.NOTHING;
+						bIsBusy = false;
 						break;
 					}
 					bIsBusy = false;
@@ -300,7 +304,7 @@ namespace PBPatcher
 							
 								Crc32 crc32 = new Crc32();
 								String hash = String.Empty;
-								using (FileStream fTemp = File.Open(BaseDir + ((File_Info)filelist[i]).DiskName, FileMode.Open)) {
+								using (FileStream fTemp = File.OpenRead(BaseDir + ((File_Info)filelist[i]).DiskName)) {
 									foreach (byte b in crc32.ComputeHash(fTemp)) {
 										hash += b.ToString("x2").ToLower();
 									}
@@ -389,10 +393,11 @@ namespace PBPatcher
 							
 							fi.valid = true;
 							UpdateListBoxEntry(fi.DiskName,"Ok",true,1);
-							string tmp = Logbox.Items[Logbox.Items.Count-1].ToString();
+							int idx = Logbox.Items.IndexOf("Testing " + fi.DiskName);
+							string tmp = Logbox.Items[idx].ToString();
 							tmp = tmp + " ... Updated!";
-							Logbox.Items.RemoveAt(Logbox.Items.Count-1);
-							Logbox.Items.Add(tmp);
+							Logbox.Items.RemoveAt(idx);
+							Logbox.Items.Insert(idx, tmp);
 							Logbox.Invalidate();
 							Logbox.Update();
 
