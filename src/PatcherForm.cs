@@ -66,7 +66,7 @@ namespace PBPatcher
 		private bool bIsBusy = false;
 		private long delayed;
 		private long validfiles = 0;
-		private int v;
+		private int tickStep;
 		
 		
 		private string BaseDir = System.IO.Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
@@ -462,12 +462,12 @@ namespace PBPatcher
 			if (bIsBusy == true)
 				return;
 			if (sender == Clock) {
-				switch (v) {
+				switch (tickStep) {
 					
 					// ========================
 					case 0:
 						Logbox.Items.Add("Connecting to Server @ PelbeVan.example");
-						v++;
+						tickStep++;
 						break;
 					// ========================
 					case 1:
@@ -478,24 +478,24 @@ namespace PBPatcher
 						}
 						bIsBusy = false;
 						Logbox.Items.Add("Connection Succeeded, Checking Files");
-						v++;
+						tickStep++;
 						break;
 
 					case 2:
-						v++;
+						tickStep++;
 						break;
 
 					// ========================
 					case 3:
 						ProcessInfoFile();
 						Console.WriteLine("Done");
-						v++;
+						tickStep++;
 						break;
 					case 4:
 						Logbox.Items.Add("All Files Current");
 						btnLaunchPb.Enabled = true;
 						btnQuit.Enabled = true; 
-						v++;
+						tickStep++;
 						break;
 
 					default:
