@@ -244,7 +244,7 @@ namespace PBPatcher
 								fi.crc = strArray[2];
 								fi.valid = false;
 								filelist.Add(fi);
-								AddListBoxEntry(fi.DiskName,false,2);
+								AddListViewEntry(fi.DiskName,false,2);
 							}
 							Console.WriteLine(s);
 						}
@@ -275,7 +275,7 @@ namespace PBPatcher
 								fi.crc = "0";
 								fi.valid = false;
 								filelist.Add(fi);
-								AddListBoxEntry(fi.DiskName,false,2);
+								AddListViewEntry(fi.DiskName,false,2);
 							}
 							Console.WriteLine(s);
 						}
@@ -317,9 +317,9 @@ namespace PBPatcher
 						if (goodv == true) {
 							validfiles++;
 							((File_Info)filelist[i]).SetValid(true);
-							UpdateListBoxEntry(((File_Info)filelist[i]).DiskName,"Ok",true,1);
+							UpdateListViewEntry(((File_Info)filelist[i]).DiskName,"Ok",true,1);
 						} else {
-							UpdateListBoxEntry(((File_Info)filelist[i]).DiskName,"Invalid",true,4);
+							UpdateListViewEntry(((File_Info)filelist[i]).DiskName,"Invalid",true,4);
 						}
 
 					}
@@ -392,7 +392,7 @@ namespace PBPatcher
 							}
 							
 							fi.valid = true;
-							UpdateListBoxEntry(fi.DiskName,"Ok",true,1);
+							UpdateListViewEntry(fi.DiskName,"Ok",true,1);
 							int idx = Logbox.Items.IndexOf("Testing " + fi.DiskName);
 							string tmp = Logbox.Items[idx].ToString();
 							tmp = tmp + " ... Updated!";
@@ -425,7 +425,7 @@ namespace PBPatcher
 			return;
 		}
 
-		public void AddListBoxEntry(string name, bool Checked, int imageidx)
+		public void AddListViewEntry(string name, bool Checked, int imageidx)
 		{
 			ListViewItem itm;
 			itm = new ListViewItem("",0);
@@ -436,7 +436,7 @@ namespace PBPatcher
 			mlistView.Items.Add(itm);
 		}
 
-		public void UpdateListBoxEntry(string name, string state, bool Checked, int imageidx)
+		public void UpdateListViewEntry(string name, string state, bool Checked, int imageidx)
 		{
 			for (int i = 0; i < mlistView.Items.Count; i++) {
 				ListViewItem itm = mlistView.Items[i];
