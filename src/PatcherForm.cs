@@ -581,16 +581,12 @@ namespace PBPatcher
 
 				if (File.Exists(BaseDir + fi.DiskName) == true) {
 					FileInfo fo = new FileInfo(fi.DiskName);
-					long len1 = fo.Length;
-					if (len1.ToString() == fi.len) {
+					if (fo.Length.ToString() == fi.len) {
 					
 						Crc32 crc32 = new Crc32();
 						String hash = String.Empty;
 						using (FileStream fTemp = File.Open(BaseDir + fi.DiskName, FileMode.Open)) {
-							byte[] bb = crc32.ComputeHash(fTemp);
-							int i;
-							for (i=0;i < bb.Length; i++) {
-								byte b=bb[i];
+							foreach (byte b in crc32.ComputeHash(fTemp)) {
 								hash += b.ToString("x2").ToLower();
 							}
 						}
